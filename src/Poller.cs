@@ -21,7 +21,7 @@ namespace SABnzbdMonitor
         // Timer
         System.Timers.Timer pollTimer;
         /// <summary>
-        /// Milliseconds; PollInterval takes seconds and multiplies by 1000.
+        /// Milliseconds, as PollInterval takes them.
         /// </summary>
         int _pollInterval = 5000;
 
@@ -105,8 +105,8 @@ namespace SABnzbdMonitor
         {
             set
             {
-                // Seconds to milliseconds: 5 becomes 5000.
-                _pollInterval = value * 1000;
+                // Milliseconds, as the config's pollinterval gives them: 5000 is 5 seconds.
+                _pollInterval = value;
                 pollTimer.Interval = _pollInterval;
             }
         }

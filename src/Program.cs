@@ -83,7 +83,7 @@ namespace SABnzbdMonitor
 
             // Initialize the tray icon and context menu / events
             trayIcon = new NotifyIcon();
-            trayIcon.Click += new EventHandler(trayIcon_Click);
+            trayIcon.MouseClick += new MouseEventHandler(trayIcon_Click);
             trayIcon.Text = "SABnzbd Monitor";
             trayIcon.Icon = Resources.ICON_DEFAULT;
 
@@ -208,7 +208,7 @@ namespace SABnzbdMonitor
             if (config.GetSetting("AlertOnNewQueueItem", "1") == "1" && poller.NewJobsInQueue)
             {
                 // Tell the user
-                trayIcon.ShowBalloonTip(2000, "New jobs", FormatBalloonPopup(config.GetSetting("BalloonPopupNewQueueItems", "The following jobs have been added to the queue[!NEWLINE][!NEWLINE][!NEWJOBS]")), ToolTipIcon.Info);
+                trayIcon.ShowBalloonTip(2000, "New jobs", FormatBalloonPopup(config.GetSetting("BalloonPopupNewJobs", "The following jobs have been added to the queue[!NEWLINE][!NEWLINE][!NEWJOBS]")), ToolTipIcon.Info);
             }
         }
 
@@ -228,8 +228,8 @@ namespace SABnzbdMonitor
             string BalloonPopupText = "";
             ToolTipIcon BalloonPopupIcon = ToolTipIcon.Info;
 
-            // NotifyIcon raises Click with MouseEventArgs, so the cast gives access to which
-            // button was pressed.
+            // Subscribed to NotifyIcon.MouseClick, which hands MouseEventArgs, so the cast gives
+            // access to which button was pressed.
             switch (((MouseEventArgs)e).Button)
             {
                 case MouseButtons.Left :
