@@ -10,6 +10,9 @@ namespace SABnzbdMonitor
     {
         static Poller poller;
         static NotifyIcon trayIcon;
+        // Created on the UI thread, so that status events from the poll timer's thread can be
+        // handed to it.
+        static Control uiThread;
 
         static Config config;
 
@@ -135,6 +138,8 @@ namespace SABnzbdMonitor
             trayIconMenu.MenuItems[0].Text = poller.DaemonAddress;
 
             // Third, specify the event sink for monitoring status changes
+            uiThread = new Control();
+            uiThread.CreateControl();
             poller.SABStatusChangeEvent += new Poller.SABStatusChangeDelegate(poller_SABStatusChangeEvent);
 
             // Fourth, force a poll to see what's going on
@@ -157,6 +162,14 @@ namespace SABnzbdMonitor
         static void poller_SABStatusChangeEvent()
         {
             string ToolTipText = "";
+
+            // The poll timer raises this on a thread-pool thread, and the tray icon may only be
+            // changed on the UI thread (under Mono a change from another thread can crash it).
+            if (uiThread.InvokeRequired)
+            {
+                uiThread.Invoke(new Poller.SABStatusChangeDelegate(poller_SABStatusChangeEvent));
+                return;
+            }
 
             // Each status sets the icon and tooltip. It also syncs the pause check mark, which is
             // true only while paused.
