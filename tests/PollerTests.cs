@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading;
 using NUnit.Framework;
 
 namespace SABnzbdMonitor.Tests
@@ -29,6 +30,21 @@ namespace SABnzbdMonitor.Tests
                 Assert.AreEqual(SABStatus.STATUS_IDLE, poller.DaemonStatus);
                 Assert.AreEqual(0, poller.JobsInQueue);
                 Assert.AreEqual(0m, poller.DownloadSpeed);
+            }
+        }
+
+        [Test]
+        public void TimerPollsByItself()
+        {
+            using (StubServer server = new StubServer("350 700 First.Job\n"))
+            {
+                Poller poller = server.NewPoller();
+                ManualResetEvent polled = new ManualResetEvent(false);
+                poller.SABStatusChangeEvent += delegate { polled.Set(); };
+
+                poller.PollInterval = 300;
+                Assert.IsTrue(polled.WaitOne(3000));
+                Assert.AreEqual(SABStatus.STATUS_DOWNLOADING, poller.DaemonStatus);
             }
         }
 
