@@ -119,7 +119,8 @@ namespace SABnzbdStub
         /// </summary>
         static string QueueStatus()
         {
-            List<string[]> jobs = new List<string[]>();
+            // Name, MB left and MB of each job, first job first.
+            List<Tuple<string, decimal, decimal>> jobs = new List<Tuple<string, decimal, decimal>>();
             decimal mbLeft = 0.0m;
             decimal mb = 0.0m;
 
@@ -130,9 +131,9 @@ namespace SABnzbdStub
                     string[] job = line.Trim().Split(new char[] { ' ', '\t' }, 3, StringSplitOptions.RemoveEmptyEntries);
                     if (job.Length == 3)
                     {
-                        jobs.Add(job);
-                        mbLeft += decimal.Parse(job[0], CultureInfo.InvariantCulture);
-                        mb += decimal.Parse(job[1], CultureInfo.InvariantCulture);
+                        jobs.Add(Tuple.Create(job[2], decimal.Parse(job[0], CultureInfo.InvariantCulture), decimal.Parse(job[1], CultureInfo.InvariantCulture)));
+                        mbLeft += jobs[jobs.Count - 1].Item2;
+                        mb += jobs[jobs.Count - 1].Item3;
                     }
                 }
             }
@@ -156,12 +157,12 @@ namespace SABnzbdStub
                 writer.WriteElementString("diskspace1", Number(freeGB));
                 writer.WriteElementString("diskspace2", Number(freeGB));
                 writer.WriteStartElement("jobs");
-                foreach (string[] job in jobs)
+                foreach (Tuple<string, decimal, decimal> job in jobs)
                 {
                     writer.WriteStartElement("job");
-                    writer.WriteElementString("filename", job[2]);
-                    writer.WriteElementString("mbleft", Number(decimal.Parse(job[0], CultureInfo.InvariantCulture)));
-                    writer.WriteElementString("mb", Number(decimal.Parse(job[1], CultureInfo.InvariantCulture)));
+                    writer.WriteElementString("filename", job.Item1);
+                    writer.WriteElementString("mbleft", Number(job.Item2));
+                    writer.WriteElementString("mb", Number(job.Item3));
                     writer.WriteEndElement();
                 }
                 writer.WriteEndElement();
