@@ -85,8 +85,9 @@ namespace SABnzbdMonitor
                     _daemonAddress += "/";
 
                 // Extract URI and port
-                _daemonURI = _daemonAddress.Remove(_daemonAddress.LastIndexOf(":")).Substring(_daemonAddress.IndexOf("://") + 3);
-                _daemonPort = int.Parse(_daemonAddress.Substring(_daemonAddress.LastIndexOf(":") + 1).TrimEnd('/'));
+                // Uri gives HTTP's port 80 to an address without one.
+                _daemonURI = new Uri(_daemonAddress).Host;
+                _daemonPort = new Uri(_daemonAddress).Port;
             }
         }
         public string DaemonUsername
@@ -211,7 +212,7 @@ namespace SABnzbdMonitor
 
                 // Get SABnzbd status XML string
                 if (_daemonUsername != "")
-                    HTTPresponse = HTTPRequest(string.Format("{0}sabnzbd/api?mode=qstatus&output=xml&ma_username={1}&ma_password={2}&apikey={3}", _daemonAddress, _daemonUsername, _daemonPassword, _daemonAPIKey), 2000);
+                    HTTPresponse = HTTPRequest(string.Format("{0}sabnzbd/api?mode=qstatus&output=xml&ma_username={1}&ma_password={2}&apikey={3}", _daemonAddress, Uri.EscapeDataString(_daemonUsername), Uri.EscapeDataString(_daemonPassword), _daemonAPIKey), 2000);
                 else
                     HTTPresponse = HTTPRequest(string.Format("{0}sabnzbd/api?mode=qstatus&output=xml&apikey={1}", _daemonAddress, _daemonAPIKey), 2000);
 
@@ -237,44 +238,51 @@ namespace SABnzbdMonitor
                     }
                     else
                     {
-                        node = xmlResponse["queue"];
-
-                        // Any missing element here makes node null and throws; nothing in this
-                        // method catches it, so the timer stays disabled.
-                        if (node["paused"].InnerText.ToLower() == "true") _pausedDownload = true; else _pausedDownload = false;
-                        _downloadSpeed = decimal.Parse(node["kbpersec"].InnerText, provider);
-                        _totalMbLeft = decimal.Parse(node["mbleft"].InnerText, provider);
-                        _totalMbTotal = decimal.Parse(node["mb"].InnerText, provider);
-                        _queueSlots = int.Parse(node["noofslots"].InnerText, provider);
-                        _freeIncomplete = decimal.Parse(node["diskspace1"].InnerText, provider);
-                        _freeComplete = decimal.Parse(node["diskspace2"].InnerText, provider);
-                        // With an empty queue the current-job fields keep their values from the
-                        // last poll.
-                        if (_queueSlots >= 1)
+                        try
                         {
-                            // Queue positions start at 1 for the first job.
-                            int count = 1;
-                            node = node["jobs"];
-                            _currentName = node.FirstChild["filename"].InnerText;
-                            _currentMbLeft = decimal.Parse(node.FirstChild["mbleft"].InnerText, provider);
-                            _currentMbTotal = decimal.Parse(node.FirstChild["mb"].InnerText, provider);
-                            foreach (XmlNode childNode in node.ChildNodes)
-                            {
-                                _jobQueue.AddJobToQueue(childNode["filename"].InnerText, count, decimal.Parse(childNode["mbleft"].InnerText, provider), decimal.Parse(childNode["mb"].InnerText, provider));
-                                count++;
-                            }
-                        }
-                        // Only set on a successful parse, so it marks the last good data, not the
-                        // last attempt.
-                        _lastPoll = System.DateTime.Now;
+                            node = xmlResponse["queue"];
 
-                        // Find the current status
-                        if (_pausedDownload)
-                            _daemonStatus = SABStatus.STATUS_PAUSED;
-                        else if (_totalMbLeft > 0.0m)
-                            _daemonStatus = SABStatus.STATUS_DOWNLOADING;
-                        else
-                            _daemonStatus = SABStatus.STATUS_IDLE;
+                            // Any missing element here makes node null and throws, as does an
+                            // unparsable number; the catch below reports either as a polling error.
+                            if (node["paused"].InnerText.ToLower() == "true") _pausedDownload = true; else _pausedDownload = false;
+                            _downloadSpeed = decimal.Parse(node["kbpersec"].InnerText, provider);
+                            _totalMbLeft = decimal.Parse(node["mbleft"].InnerText, provider);
+                            _totalMbTotal = decimal.Parse(node["mb"].InnerText, provider);
+                            _queueSlots = int.Parse(node["noofslots"].InnerText, provider);
+                            _freeIncomplete = decimal.Parse(node["diskspace1"].InnerText, provider);
+                            _freeComplete = decimal.Parse(node["diskspace2"].InnerText, provider);
+                            // With an empty queue the current-job fields keep their values from the
+                            // last poll.
+                            if (_queueSlots >= 1)
+                            {
+                                // Queue positions start at 1 for the first job.
+                                int count = 1;
+                                node = node["jobs"];
+                                _currentName = node.FirstChild["filename"].InnerText;
+                                _currentMbLeft = decimal.Parse(node.FirstChild["mbleft"].InnerText, provider);
+                                _currentMbTotal = decimal.Parse(node.FirstChild["mb"].InnerText, provider);
+                                foreach (XmlNode childNode in node.ChildNodes)
+                                {
+                                    _jobQueue.AddJobToQueue(childNode["filename"].InnerText, count, decimal.Parse(childNode["mbleft"].InnerText, provider), decimal.Parse(childNode["mb"].InnerText, provider));
+                                    count++;
+                                }
+                            }
+                            // Only set on a successful parse, so it marks the last good data, not
+                            // the last attempt.
+                            _lastPoll = System.DateTime.Now;
+
+                            // Find the current status
+                            if (_pausedDownload)
+                                _daemonStatus = SABStatus.STATUS_PAUSED;
+                            else if (_totalMbLeft > 0.0m)
+                                _daemonStatus = SABStatus.STATUS_DOWNLOADING;
+                            else
+                                _daemonStatus = SABStatus.STATUS_IDLE;
+                        }
+                        catch
+                        {
+                            _daemonStatus = SABStatus.STATUS_ERRORPOLLING;
+                        }
                     }
                 }
                 else
@@ -303,7 +311,7 @@ namespace SABnzbdMonitor
         {
             string URL;
             if (_daemonUsername != "")
-                URL = string.Format("{0}sabnzbd/api?mode=pause&output=xml&ma_username={1}&ma_password={2}&apikey={3}", _daemonAddress, _daemonUsername, _daemonPassword, _daemonAPIKey);
+                URL = string.Format("{0}sabnzbd/api?mode=pause&ma_username={1}&ma_password={2}&apikey={3}", _daemonAddress, Uri.EscapeDataString(_daemonUsername), Uri.EscapeDataString(_daemonPassword), _daemonAPIKey);
             else
                 URL = string.Format("{0}sabnzbd/api?mode=pause&apikey={1}", _daemonAddress, _daemonAPIKey);
 
@@ -320,7 +328,7 @@ namespace SABnzbdMonitor
         {
             string URL;
             if (_daemonUsername != "")
-                URL = string.Format("{0}sabnzbd/api?mode=resume&ma_username={1}&ma_password={2}&apikey={3}", _daemonAddress, _daemonUsername, _daemonPassword, _daemonAPIKey);
+                URL = string.Format("{0}sabnzbd/api?mode=resume&ma_username={1}&ma_password={2}&apikey={3}", _daemonAddress, Uri.EscapeDataString(_daemonUsername), Uri.EscapeDataString(_daemonPassword), _daemonAPIKey);
             else
                 URL = string.Format("{0}sabnzbd/api?mode=resume&apikey={1}", _daemonAddress, _daemonAPIKey);
 
@@ -334,7 +342,7 @@ namespace SABnzbdMonitor
         {
             string URL;
             if (_daemonUsername != "")
-                URL = string.Format("{0}sabnzbd/api?mode=shutdown&ma_username={1}&ma_password={2}&apikey={3}", _daemonAddress, _daemonUsername, _daemonPassword, _daemonAPIKey);
+                URL = string.Format("{0}sabnzbd/api?mode=shutdown&ma_username={1}&ma_password={2}&apikey={3}", _daemonAddress, Uri.EscapeDataString(_daemonUsername), Uri.EscapeDataString(_daemonPassword), _daemonAPIKey);
             else
                 URL = string.Format("{0}sabnzbd/api?mode=shutdown&apikey={1}", _daemonAddress, _daemonAPIKey);
 

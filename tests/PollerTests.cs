@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Net;
+using System.Text;
 using System.Threading;
 using NUnit.Framework;
 
@@ -68,7 +71,8 @@ namespace SABnzbdMonitor.Tests
         [Test]
         public void WrongLoginAndWrongApiKey()
         {
-            using (StubServer server = new StubServer("350 700 First.Job\n", "user", "secret"))
+            // "&" is an ordinary character in a password, and must reach the server as one.
+            using (StubServer server = new StubServer("350 700 First.Job\n", "user", "se&cret"))
             {
                 Poller poller = server.NewPoller();
                 poller.DaemonUsername = "user";
@@ -76,7 +80,7 @@ namespace SABnzbdMonitor.Tests
                 poller.PollSABnzbd();
                 Assert.AreEqual(SABStatus.STATUS_WRONGLOGIN, poller.DaemonStatus);
 
-                poller.DaemonPassword = "secret";
+                poller.DaemonPassword = "se&cret";
                 poller.DaemonAPIKey = "wrong";
                 poller.PollSABnzbd();
                 Assert.AreEqual(SABStatus.STATUS_ERRORPOLLING, poller.DaemonStatus);
@@ -95,6 +99,40 @@ namespace SABnzbdMonitor.Tests
 
             poller.PollSABnzbd();
             Assert.AreEqual(SABStatus.STATUS_NOTRUNNING, poller.DaemonStatus);
+        }
+
+        [Test]
+        public void ErrorPollingWhenTheReplyLacksAnElement()
+        {
+            int port = StubServer.FreePort();
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add("http://localhost:" + port + "/");
+            listener.Start();
+            listener.BeginGetContext(delegate(IAsyncResult result)
+            {
+                HttpListenerResponse response = listener.EndGetContext(result).Response;
+                byte[] body = Encoding.UTF8.GetBytes("<queue><paused>False</paused></queue>");
+                response.OutputStream.Write(body, 0, body.Length);
+                response.Close();
+            }, null);
+            Poller poller = new Poller();
+            poller.DaemonAddress = "localhost:" + port;
+            bool raised = false;
+            poller.SABStatusChangeEvent += delegate { raised = true; };
+
+            poller.PollSABnzbd();
+            Assert.AreEqual(SABStatus.STATUS_ERRORPOLLING, poller.DaemonStatus);
+            Assert.IsTrue(raised);
+            listener.Close();
+        }
+
+        [Test]
+        public void AddressWithoutPortIsTaken()
+        {
+            Poller poller = new Poller();
+
+            Assert.DoesNotThrow(delegate { poller.DaemonAddress = "localhost"; });
+            Assert.AreEqual("http://localhost/", poller.DaemonAddress);
         }
 
         [Test]
