@@ -1,3 +1,4 @@
+using System;
 using System.Net.Sockets;
 
 namespace SABnzbdMonitor
@@ -14,14 +15,23 @@ namespace SABnzbdMonitor
 
             try
             {
-                // Timeout is in milliseconds and is applied to sends.
+                // Timeout is in milliseconds and is applied to sends, and to the connect, which
+                // is abandoned when it has not completed in that time.
                 tcpingSocket.SendTimeout = Timeout;
-                tcpingSocket.Connect(Host, Port);
+                IAsyncResult connect = tcpingSocket.BeginConnect(Host, Port, null, null);
+                if (!connect.AsyncWaitHandle.WaitOne(Timeout))
+                    return false;
+                tcpingSocket.EndConnect(connect);
             }
             catch
             {
                 // All exceptions are reported as unreachable, with no detail passed to the caller.
                 return false;
+            }
+            finally
+            {
+                // The connection was only a test, so it is closed either way.
+                tcpingSocket.Close();
             }
 
             return true;
