@@ -49,14 +49,14 @@ namespace SABnzbdMonitor
 
                 Process launchNotepad = new Process();
                 launchNotepad.StartInfo.FileName = "notepad.exe";
-                launchNotepad.StartInfo.Arguments = Application.StartupPath + @"\sabnzbdmonitor.cfg";
+                launchNotepad.StartInfo.Arguments = Path.GetFullPath("sabnzbdmonitor.cfg");
                 try
                 {
                     launchNotepad.Start();
                 }
                 catch
                 {
-                    MessageBox.Show("Could not launch Notepad to edit the configuration file\n\n" + Application.StartupPath + @"\sabnzbdmonitor.cfg", "Error");
+                    MessageBox.Show("Could not launch Notepad to edit the configuration file\n\n" + Path.GetFullPath("sabnzbdmonitor.cfg"), "Error");
                 }
 
                 // Exit here rather than continue, because the other settings would still be
@@ -71,14 +71,14 @@ namespace SABnzbdMonitor
 
                 Process launchNotepad = new Process();
                 launchNotepad.StartInfo.FileName = "notepad.exe";
-                launchNotepad.StartInfo.Arguments = Application.StartupPath + @"\sabnzbdmonitor.cfg";
+                launchNotepad.StartInfo.Arguments = Path.GetFullPath("sabnzbdmonitor.cfg");
                 try
                 {
                     launchNotepad.Start();
                 }
                 catch
                 {
-                    MessageBox.Show("Could not launch Notepad to edit the configuration file\n\n" + Application.StartupPath + @"\sabnzbdmonitor.cfg", "Error");
+                    MessageBox.Show("Could not launch Notepad to edit the configuration file\n\n" + Path.GetFullPath("sabnzbdmonitor.cfg"), "Error");
                 }
 
                 Environment.Exit(0);
@@ -289,6 +289,7 @@ namespace SABnzbdMonitor
 
                     // Start the process
                     process.Start();
+                    process.Dispose();
                     break;
             }
         }
@@ -329,6 +330,7 @@ namespace SABnzbdMonitor
 
             // Start the process
             process.Start();
+            process.Dispose();
         }
 
         /// <summary>

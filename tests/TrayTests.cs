@@ -1,16 +1,18 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using NUnit.Framework;
+using SABnzbdMonitor.Properties;
 
 namespace SABnzbdMonitor.Tests
 {
     /// <summary>
     /// The tray icon and its menu as Program.Main joins them, run on its own thread (the only one
-    /// with windows) against the stand-in. Needs a display (the README's test command runs under
-    /// xvfb-run).
+    /// with windows) against the stand-in; the first start, which ends the process, runs the
+    /// program in its own. Needs a display (the README's test command runs under xvfb-run).
     /// </summary>
     [TestFixture]
     public class TrayTests
@@ -28,6 +30,35 @@ namespace SABnzbdMonitor.Tests
             while (!condition() && DateTime.Now < deadline)
             {
                 Thread.Sleep(50);
+            }
+        }
+
+        [Test]
+        public void FirstStartWritesTheDefaultConfigAndOpensThatFileInNotepad()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            ProcessStartInfo startInfo = new ProcessStartInfo("mono", "\"" + typeof(Program).Assembly.Location + "\"");
+            startInfo.WorkingDirectory = folder;
+            startInfo.UseShellExecute = false;
+            startInfo.RedirectStandardOutput = true;
+            // The Notepad stand-in says which file it was asked to open.
+            startInfo.EnvironmentVariables["PATH"] = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../stubs")) + ":" + startInfo.EnvironmentVariables["PATH"];
+
+            try
+            {
+                using (Process monitor = Process.Start(startInfo))
+                {
+                    // Answers "Configuration not found" with Enter once it shows.
+                    Process.Start("xdotool", "search --sync --name \"Configuration not found\" windowfocus --sync key Return").WaitForExit(10000);
+                    Assert.IsTrue(monitor.WaitForExit(10000));
+                    Assert.AreEqual("notepad.exe: asked to open " + Path.Combine(folder, "sabnzbdmonitor.cfg"), monitor.StandardOutput.ReadToEnd().Trim());
+                }
+                Assert.AreEqual(Resources.DEFAULT_CONFIG, File.ReadAllText(Path.Combine(folder, "sabnzbdmonitor.cfg")));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
             }
         }
 
