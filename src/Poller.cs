@@ -86,8 +86,9 @@ namespace SABnzbdMonitor
 
                 // Extract URI and port
                 // Uri gives HTTP's port 80 to an address without one.
-                _daemonURI = new Uri(_daemonAddress).Host;
-                _daemonPort = new Uri(_daemonAddress).Port;
+                Uri daemonUri = new Uri(_daemonAddress);
+                _daemonURI = daemonUri.Host;
+                _daemonPort = daemonUri.Port;
             }
         }
         public string DaemonUsername
