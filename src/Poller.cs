@@ -308,7 +308,7 @@ namespace SABnzbdMonitor
             pollTimer.Enabled = true;
         }
         /**********************************************/
-        public void PauseSABnzdb()
+        public void PauseSABnzbd()
         {
             string URL;
             if (_daemonUsername != "")

@@ -304,7 +304,7 @@ namespace SABnzbdMonitor
             if (trayIcon.ContextMenu.MenuItems[2].MenuItems[0].Checked)
                 poller.ResumeSABnzbd();
             else
-                poller.PauseSABnzdb();
+                poller.PauseSABnzbd();
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace SABnzbdMonitor.Tests
             {
                 Poller poller = server.NewPoller();
 
-                poller.PauseSABnzdb();
+                poller.PauseSABnzbd();
                 Assert.AreEqual(SABStatus.STATUS_PAUSED, poller.DaemonStatus);
                 Assert.IsTrue(poller.PausedDownload);
 

@@ -45,7 +45,7 @@ namespace SABnzbdMonitor.Tests
                 Assert.AreEqual("New: [!NOSUCH]", Call("FormatToolTip", "New:[!NEWLINE] [!NOSUCH][!NEWJOBS]"));
 
                 File.WriteAllText(server.QueueFile, "512 2048 First.Job\n");
-                poller.PauseSABnzdb();
+                poller.PauseSABnzbd();
                 Assert.AreEqual("1 job, finish never", Call("FormatToolTip", "[!JOBSINQUEUE] [!JOBJOBS], finish [!TOTALFINISH]"));
             }
         }
