@@ -30,7 +30,7 @@ namespace SABnzbdMonitor
         /// <summary>
         /// Host and port are kept apart from the address so the TCP ping can use them.
         /// </summary>
-        string _daemonURI = "localhost";
+        string _daemonHost = "localhost";
         int _daemonPort = 8080;
         string _daemonUsername = "";
         string _daemonPassword = "";
@@ -84,10 +84,10 @@ namespace SABnzbdMonitor
                 if (!_daemonAddress.EndsWith("/", StringComparison.CurrentCultureIgnoreCase))
                     _daemonAddress += "/";
 
-                // Extract URI and port
+                // Extract host and port
                 // Uri gives HTTP's port 80 to an address without one.
                 Uri daemonUri = new Uri(_daemonAddress);
-                _daemonURI = daemonUri.Host;
+                _daemonHost = daemonUri.Host;
                 _daemonPort = daemonUri.Port;
             }
         }
@@ -195,14 +195,14 @@ namespace SABnzbdMonitor
         /**********************************************/
         public void PollSABnzbd()
         {
-            TCPinger tcpClient = new TCPinger();
+            TCPinger pinger = new TCPinger();
             bool fatalError = false;
 
             // Stop polling timer
             pollTimer.Enabled = false;
 
             // First we ping the SABnzbd box
-            if (tcpClient.TCPing(_daemonURI, _daemonPort, 2000))
+            if (pinger.TCPing(_daemonHost, _daemonPort, 2000))
             {
                 string HTTPresponse = "";
                 XmlDocument xmlResponse = new XmlDocument();
