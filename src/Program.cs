@@ -370,7 +370,7 @@ namespace SABnzbdMonitor
         /// <summary>
         /// Format string matching function
         /// </summary>
-        static string FormatFormatter(System.Text.RegularExpressions.Match formatToken)
+        static string FormatToken(System.Text.RegularExpressions.Match formatToken)
         {
             // Tooltips can be formatted before the poller exists, so every token renders as ERROR
             // in that case.
@@ -446,24 +446,24 @@ namespace SABnzbdMonitor
         /// </summary>
         static string FormatToolTip(string rawToolTipText)
         {
-            // \w* also matches an empty token, so "[!]" reaches FormatFormatter and falls through
+            // \w* also matches an empty token, so "[!]" reaches FormatToken and falls through
             // to the default case.
             System.Text.RegularExpressions.Regex regexTextFormatter = new System.Text.RegularExpressions.Regex(@"(?<VARIABLE>\[!\w*\])", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
             // For tooltips all line breaks ([!NEWLINE]) should be removed
             rawToolTipText = rawToolTipText.Replace(@"[!NEWLINE]", @"");
 
-            return regexTextFormatter.Replace(rawToolTipText, new System.Text.RegularExpressions.MatchEvaluator(FormatFormatter));
+            return regexTextFormatter.Replace(rawToolTipText, new System.Text.RegularExpressions.MatchEvaluator(FormatToken));
         }
 
         /// <summary>
         /// Format the balloon popup string using regex replace magic
         /// </summary>
-        static string FormatBalloonPopup(string rawToolTipText)
+        static string FormatBalloonPopup(string rawBalloonPopupText)
         {
             System.Text.RegularExpressions.Regex regexTextFormatter = new System.Text.RegularExpressions.Regex(@"(?<VARIABLE>\[!\w*\])", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
-            return regexTextFormatter.Replace(rawToolTipText, new System.Text.RegularExpressions.MatchEvaluator(FormatFormatter));
+            return regexTextFormatter.Replace(rawBalloonPopupText, new System.Text.RegularExpressions.MatchEvaluator(FormatToken));
         }
 
         /// <summary>
